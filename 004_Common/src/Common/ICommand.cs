@@ -1,0 +1,7 @@
+namespace Zalvatia.Core.Common
+{
+    public interface ICommand
+    {
+        void Execute(ICommandTarget target);
+    }
+}

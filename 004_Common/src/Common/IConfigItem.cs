@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Zalvatia.Core.Common
+{
+    public interface IConfigItem
+    {
+        string                  GetName();
+        string                  GetValue();
+        List<IConfigItem>       GetChildItems();
+    }
+}

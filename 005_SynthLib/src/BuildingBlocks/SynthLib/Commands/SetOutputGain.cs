@@ -1,0 +1,30 @@
+using Zalvatia.Core.Common;
+
+namespace Zalvatia.Core.SynthLib.Commands
+{
+    public class SetOutputGain : ICommand
+    {
+        /// <summary>
+        /// Plugin Number the gain will be applied to
+        /// </summary>
+        public int PluginNum { get; set; }
+
+        /// <summary>
+        /// Channel Number that will receive the gain
+        /// </summary>
+        public int ChannelNum { get; set; }
+
+        /// <summary>
+        /// The amount of gain to apply
+        /// </summary>
+        public double Gain { get; set; }
+
+        void ICommand.Execute(ICommandTarget target)
+        {
+            if (target is ISynthEngine)
+            {
+                (target as ISynthEngine).SetOutputGain(PluginNum, ChannelNum, Gain);
+            }
+        }
+    }
+}
