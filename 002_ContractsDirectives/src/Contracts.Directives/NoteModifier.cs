@@ -20,6 +20,12 @@ namespace Zalvatia.Contracts.Modifiers
         public NoteSettingList NoteOnSettings { get; set; }
         public NoteControlList NoteOnControls { get; set; }
 
+        public NoteModifier()
+        {
+            NoteOnSettings = new NoteSettingList();
+            NoteOnControls = new NoteControlList();
+        }
+
         IDirective IModifier.Modify(IDirective input)
         {
             IDirective output = input;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Zalvatia.Core.Common;
 using Zalvatia.Core.PluginLib;
+using Zalvatia.Contracts.PluginTypes;
 
 namespace Zalvatia.Native.PluginBase
 {
@@ -71,7 +72,7 @@ namespace Zalvatia.Native.PluginBase
         #endregion
     }
 
-    public abstract class AudioPlugin : AudioPluginBase
+    public abstract class AudioPlugin : AudioPluginBase, IAudioPlugin
     {
         protected AudioPlugin(IAudioPluginHost host, int sampleRate)
             : base(host, sampleRate)
@@ -151,7 +152,7 @@ namespace Zalvatia.Native.PluginBase
         }
     }
 
-    public abstract class Filter : AudioPlugin
+    public abstract class Filter : AudioPlugin, IFilter
     {
         protected Filter(IAudioPluginHost host, int sampleRate)
             : base(host, sampleRate)
@@ -193,7 +194,7 @@ namespace Zalvatia.Native.PluginBase
         #endregion
     }
 
-    public abstract class Instrument<T> : AudioPlugin where T : Voice
+    public abstract class Instrument<T> : AudioPlugin, IInstrument where T : Voice
     {
         #region Constructors
 
@@ -251,6 +252,18 @@ namespace Zalvatia.Native.PluginBase
 
         #region Methods
 
+        public void SendVoiceNoteOn(int voiceNum, double? sound, double? pitch, double? velocity)
+        {
+            if (voiceNum >= 0 && voiceNum < _vc)
+            {
+                if (_voiceArray[voiceNum] == null)
+                {
+                    _voiceArray[voiceNum] = CreateVoice();
+                    _voiceList.Add(_voiceArray[voiceNum]);
+                }
+                _voiceArray[voiceNum].NoteOn(sound ?? 0.0, pitch ?? 60.0, velocity ?? 1.0);
+            }
+        }
         public void SendVoiceNoteOff(int voiceNum)
         {
             if (voiceNum >= 0 && voiceNum < _vc && _voiceArray[voiceNum] != null)

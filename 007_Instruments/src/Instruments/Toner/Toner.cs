@@ -173,7 +173,7 @@ namespace Zalvatia.Native.Plugins.Instruments
                         }
                         else if (waveformType == "Noise")
                         {
-                            waveformSamples = Utilities.BuildFourierNoiseWaveform(int.Parse(waveformArgVals[0]));
+                            waveformSamples = Utilities.BuildFourierNoiseWaveform(int.Parse(waveformArgVals[0]), null);
                         }
                         Waveform waveform = new DataTableWaveform(waveformSamples);
                         _oscillator = new WaveformOscillator(dt, waveform, Utilities.Random.NextDouble());

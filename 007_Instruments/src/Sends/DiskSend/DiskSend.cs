@@ -32,7 +32,7 @@ namespace Zalvatia.Native.Plugins.Sends
                 _host.GetOutputPath().Create();
             }
 
-            _stream = File.Create(string.Format("{0}\\{1}.{2}", _host.GetOutputPath().FullName, this.FilenameBase, this.FilenameExt));
+            _stream = File.Create(Path.Combine(_host.GetOutputPath().FullName, string.Format("{0}.{1}", this.FilenameBase, this.FilenameExt)));
         }
 
         public override void Process(int count)

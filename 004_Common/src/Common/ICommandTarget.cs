@@ -1,0 +1,6 @@
+namespace Zalvatia.Core.Common
+{
+    public interface ICommandTarget
+    {
+    }
+}
