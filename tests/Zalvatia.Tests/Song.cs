@@ -36,12 +36,13 @@ namespace Zalvatia.Tests
         public const int Tick = 250; // samples per tick at the default 60 bpm and 4 ticks per beat
         public const string Project = "Tempo='60' TicksPerBeat='4' Beats='2'";
         public static readonly double[] Loop = new double[100];
+        public static readonly double Mix = Math.Sqrt(0.5); // Splicer's level on each channel at the default pan
 
         static Song()
         {
             for (int i = 0; i < Loop.Length; i++)
             {
-                Loop[i] = (i - 50) / 100.0;
+                Loop[i] = (i - 50) * 328 / 32768.0; // exact in 16 bits
             }
         }
 
@@ -122,6 +123,16 @@ namespace Zalvatia.Tests
         public static short[] RenderSplicer(string tracks, string project = Project)
         {
             return Render(Splicer(1) + DiskSend(9, 1), Connect(1, 0, 9, 0), tracks, project);
+        }
+
+        public static short[] Channel(short[] stereo, int channel)
+        {
+            var samples = new short[stereo.Length / 2];
+            for (int i = 0; i < samples.Length; i++)
+            {
+                samples[i] = stereo[2 * i + channel];
+            }
+            return samples;
         }
 
         public static short Expected(double value)
