@@ -27,10 +27,7 @@ namespace Zalvatia.Tests
 
             Assert.Equal(0.0, Song.Peak(output, 0, 4 * Tick));
             // an octave up plays the loop at twice its speed
-            for (int i = 1; i < 2 * Tick; i++)
-            {
-                Assert.InRange(output[4 * Tick + i] - Song.Expected(Song.Mix * Song.Loop[2 * i % 100]), -1, 1);
-            }
+            Song.AssertLoop(output, 4 * Tick + 1, 6 * Tick, 1, i => Song.Mix * Song.Loop[2 * (i - 4 * Tick) % 100]);
             Assert.Equal(0.0, Song.Peak(output, 6 * Tick + 2, output.Length));
         }
 
@@ -75,14 +72,14 @@ namespace Zalvatia.Tests
                 + "<d:PluginControl Tick='4' Key='WetMix' Value='1' />"
                 + "<d:PluginControl Dynamic='True' TickStart='4' TickEnd='6' Key='DryMix' ValueStart='1' ValueEnd='0' /></Track>");
 
-            for (int i = 1; i < output.Length; i++)
+            Song.AssertLoop(output, 1, output.Length, 1, i =>
             {
                 int tick = i / Tick;
                 double wet = tick < 4 ? 0.0 : 1.0;
                 double dry = tick < 5 ? 1.0 : tick == 5 ? 0.5 : 0.0;
                 double x = Song.Mix * Song.Loop[i % 100];
-                Assert.InRange(output[i] - Song.Expected(wet * Math.Sign(x) * Math.Sqrt(Math.Abs(x)) + dry * x), -1, 1);
-            }
+                return wet * Math.Sign(x) * Math.Sqrt(Math.Abs(x)) + dry * x;
+            });
         }
     }
 }

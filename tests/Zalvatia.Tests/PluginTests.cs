@@ -22,14 +22,6 @@ namespace Zalvatia.Tests
             return Song.Render(Song.Plugin(1, "Instruments.Toner", 1, 0, config) + Song.DiskSend(9, 1), Song.Connect(1, 0, 9, 0), tracks);
         }
 
-        static void AssertLoop(short[] output, int start, int end, int stride, Func<int, double> expected)
-        {
-            for (int i = start; i < end; i++)
-            {
-                Assert.InRange(output[stride * i] - Song.Expected(expected(i)), -1, 1);
-            }
-        }
-
         [Fact]
         public void Toner_NoteSoundsFromItsOnTickUntilItsRelease()
         {
@@ -84,10 +76,10 @@ namespace Zalvatia.Tests
             Assert.Equal(2 * 8 * Tick, output.Length);
             var left = Song.Channel(output, 0);
             var right = Song.Channel(output, 1);
-            AssertLoop(left, 1, 4 * Tick, 1, i => Song.Mix * Song.Loop[i % 100]);
-            AssertLoop(right, 1, 4 * Tick, 1, i => Song.Mix * Song.Loop[i % 100]);
+            Song.AssertLoop(left, 1, 4 * Tick, 1, i => Song.Mix * Song.Loop[i % 100]);
+            Song.AssertLoop(right, 1, 4 * Tick, 1, i => Song.Mix * Song.Loop[i % 100]);
             Assert.Equal(0.0, Song.Peak(left, 4 * Tick + 2, 8 * Tick));
-            AssertLoop(right, 4 * Tick + 2, 8 * Tick, 1, i => Song.Loop[(i - 4 * Tick) % 100]);
+            Song.AssertLoop(right, 4 * Tick + 2, 8 * Tick, 1, i => Song.Loop[(i - 4 * Tick) % 100]);
         }
 
         [Fact]
@@ -96,7 +88,7 @@ namespace Zalvatia.Tests
             var output = Song.Render(Song.Splicer(1) + Song.Plugin(2, "Filters.Distortion", 2, 0, Song.Config("Power", "0.5"), Song.Config("WetMix", "1"), Song.Config("DryMix", "0")) + Song.DiskSend(9, 1),
                 Song.Connect(1, 0, 2, 0) + Song.Connect(2, 0, 9, 0), "<Track PluginNum='1'><d:Note NoteOnTime='0' NoteOffTime='8' /></Track>");
 
-            AssertLoop(output, 1, output.Length, 1, i => Math.Sign(Song.Loop[i % 100]) * Math.Sqrt(Song.Mix * Math.Abs(Song.Loop[i % 100])));
+            Song.AssertLoop(output, 1, output.Length, 1, i => Math.Sign(Song.Loop[i % 100]) * Math.Sqrt(Song.Mix * Math.Abs(Song.Loop[i % 100])));
         }
 
         [Fact]
@@ -109,7 +101,7 @@ namespace Zalvatia.Tests
 
             // half a beat at 120 bpm is 250 samples at 1000 per second
             Assert.Equal(0.0, Song.Peak(output, 0, 251));
-            AssertLoop(output, 251, 375, 1, i => Song.Mix * Song.Loop[(i - 250) % 100]);
+            Song.AssertLoop(output, 251, 375, 1, i => Song.Mix * Song.Loop[(i - 250) % 100]);
         }
 
         [Fact]
@@ -119,7 +111,7 @@ namespace Zalvatia.Tests
                 "<Track PluginNum='1'><d:Note NoteOnTime='0' NoteOffTime='8' Velocity='4' /></Track>");
 
             Assert.Equal(2 * 8 * Tick, output.Length);
-            AssertLoop(output, 1, 8 * Tick, 2, i => 4 * Song.Mix * Song.Loop[i % 100]);
+            Song.AssertLoop(output, 1, 8 * Tick, 2, i => 4 * Song.Mix * Song.Loop[i % 100]);
             Assert.Equal(32767, output[2 * 99]);
             Assert.Equal(-32767, output[2 * 100]);
         }

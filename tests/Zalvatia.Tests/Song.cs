@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Xunit;
 using Zalvatia.Core.MusicLib;
 
 namespace Zalvatia.Tests
@@ -138,6 +139,17 @@ namespace Zalvatia.Tests
         public static short Expected(double value)
         {
             return (short)(32767.5 * Math.Max(-1.0, Math.Min(1.0, value)));
+        }
+
+        /// <summary>
+        /// Asserts that samples start to end (of every stride) are the expected values, to the last bit
+        /// </summary>
+        public static void AssertLoop(short[] output, int start, int end, int stride, Func<int, double> expected)
+        {
+            for (int i = start; i < end; i++)
+            {
+                Assert.InRange(output[stride * i] - Expected(expected(i)), -1, 1);
+            }
         }
 
         public static double Peak(short[] samples, int from, int to)
