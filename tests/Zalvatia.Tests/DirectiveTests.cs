@@ -1,5 +1,6 @@
 using System;
 using Xunit;
+using Zalvatia.Contracts.Directives;
 
 namespace Zalvatia.Tests
 {
@@ -17,6 +18,18 @@ namespace Zalvatia.Tests
                 Assert.True(Song.Peak(output, tick * Tick, (tick + 1) * Tick) > 0.1);
                 Assert.Equal(0.0, Song.Peak(output, (tick + 1) * Tick + 2, (tick + 2) * Tick));
             }
+        }
+
+        [Fact]
+        public void NoteControls_ReadAndWriteADecimalPoint_InACommaDecimalLocale()
+        {
+            Song.InCulture("de-DE", () =>
+            {
+                var controls = new NoteControlList("pan=0.2;");
+
+                Assert.Equal(0.2, controls[0].Value);
+                Assert.Equal("pan=0.2;", controls.ToString());
+            });
         }
 
         [Fact]

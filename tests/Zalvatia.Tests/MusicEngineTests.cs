@@ -6,6 +6,24 @@ using Zalvatia.Core.MusicLib;
 
 namespace Zalvatia.Tests
 {
+    /// <summary>
+    /// A type that no project may hold; it counts its instances
+    /// </summary>
+    public class Probe
+    {
+        public static int Created;
+
+        public Probe()
+        {
+            Created++;
+        }
+
+        public Probe(object host, int sampleRate)
+        {
+            Created++;
+        }
+    }
+
     public class MusicEngineTests
     {
         const string Tracks = "<Track PluginNum='1'><d:Note NoteOnTime='0' NoteOffTime='15' /></Track><Track><d:ChangeTempo Tick='8' Tempo='120' /></Track>";
@@ -36,6 +54,18 @@ namespace Zalvatia.Tests
         }
 
         [Fact]
+        public void Render_Again_StartsAtTheProjectsTempo()
+        {
+            string dir = Write();
+            var engine = Load(dir, new Host());
+
+            engine.Render();
+            engine.Render(0, 1);
+
+            Assert.Equal(Song.Rate, Song.ReadOutput(dir).Length);
+        }
+
+        [Fact]
         public void Render_BeatRange_RendersOnlyThoseBeats()
         {
             var host = new Host();
@@ -57,6 +87,20 @@ namespace Zalvatia.Tests
 
             Assert.Equal(Song.Rate, Song.ReadOutput(dir).Length);
             Assert.Equal(new[] { "1 of 4" }, host.Progress);
+        }
+
+        [Fact]
+        public void Load_CreatesOnlyTheTypesThatAProjectHolds()
+        {
+            string dir = Song.WriteFiles("<PluginInfo Num='1' TypeName='Zalvatia.Tests.Probe, Zalvatia.Tests' />", "",
+                "<Track xmlns:t='clr-namespace:Zalvatia.Tests;assembly=Zalvatia.Tests'><t:Probe /></Track>");
+            var engine = new MusicEngine(new Host(), Song.Rate);
+
+            Assert.ThrowsAny<Exception>(() => engine.Load(new FileInfo(Path.Combine(dir, "song.xaml"))));
+            File.WriteAllText(Path.Combine(dir, "song.xaml"), File.ReadAllText(Path.Combine(dir, "song.xaml")).Replace("<t:Probe />", ""));
+            engine.Load(new FileInfo(Path.Combine(dir, "song.xaml")));
+
+            Assert.Equal(0, Probe.Created);
         }
 
         static string Run(string arguments)

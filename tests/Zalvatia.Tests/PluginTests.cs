@@ -37,6 +37,7 @@ namespace Zalvatia.Tests
         [InlineData("Waveform", "Basic", "0.5")]
         [InlineData("Waveform", "Noise", "0.5")]
         [InlineData("Noise", "Basic", "0.5")]
+        [InlineData("Noise", "Basic", "0")]
         [InlineData("Waveform", "Basic", "0")]
         public void Toner_EachPartKindRenders_AsItsConfigSays(string oscType, string waveformType, string amp)
         {
@@ -55,6 +56,38 @@ namespace Zalvatia.Tests
             Assert.True(Song.Peak(output, 0, Tick) < 0.1 * Song.Peak(output, 3 * Tick, 4 * Tick));
             Assert.True(Song.Peak(output, 7 * Tick, 8 * Tick) < 0.1 * Song.Peak(output, 4 * Tick, 5 * Tick));
             Assert.True(Song.Peak(output, 7 * Tick, 8 * Tick) > 0.0);
+        }
+
+        [Fact]
+        public void Toner_ReadsItsConfigAlike_InACommaDecimalLocale()
+        {
+            short[] output = null;
+            Song.InCulture("de-DE", () => output = RenderToner("<Track PluginNum='1'><d:Note NoteOnTime='0' NoteOffTime='8' /></Track>", Part("Waveform", "Basic", "0.25")));
+
+            // the part's peak is a quarter of the Basic waveform's, which is near 1.6
+            Assert.InRange(Song.Peak(output, 0, output.Length), 0.3, 0.5);
+        }
+
+        class Target
+        {
+            public DayOfWeek Day { get; set; }
+            public double Level { get; set; }
+        }
+
+        [Fact]
+        public void SetPropertyValue_ConvertsTheConfigsStrings_AndRefusesWhatItCannotRead()
+        {
+            var target = new Target();
+
+            Song.InCulture("de-DE", () =>
+            {
+                Assert.True(target.SetPropertyValue("Day", "Friday"));
+                Assert.True(target.SetPropertyValue("Level", "0.5"));
+                Assert.False(target.SetPropertyValue("Level", "loud"));
+            });
+
+            Assert.Equal(DayOfWeek.Friday, target.Day);
+            Assert.Equal(0.5, target.Level);
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Xunit;
 using Zalvatia.Core.MusicLib;
 
@@ -149,6 +151,23 @@ namespace Zalvatia.Tests
             for (int i = start; i < end; i++)
             {
                 Assert.InRange(output[stride * i] - Expected(expected(i)), -1, 1);
+            }
+        }
+
+        /// <summary>
+        /// Runs the action with the named culture as the thread's culture, as on a machine of that locale
+        /// </summary>
+        public static void InCulture(string name, Action action)
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
 

@@ -47,5 +47,40 @@ namespace Zalvatia.Tests
                 Assert.Equal(0.25M, Field(form, "numCombFreq").Value);
             }
         }
+
+        [Fact]
+        public void GangShift_PastTheFieldsRange_Wraps()
+        {
+            using (var form = new MainForm())
+            {
+                form.Show();
+                for (int i = 0; i < 3; i++)
+                {
+                    Click(form, "buttonCombPhase");
+                }
+
+                Field(form, "numPhasePer").Value = 20.25M;
+
+                // three times the change, less the whole turns that the field wraps off
+                Assert.Equal(0.25M, Field(form, "numPhasePer").Value);
+                Assert.Equal(0.75M, Field(form, "numCombPhase").Value);
+            }
+        }
+
+        [Fact]
+        public void Preset_WithAGangSet_SetsItsFieldsAlone()
+        {
+            using (var form = new MainForm())
+            {
+                form.Show();
+                Field(form, "numCombPhase").Value = 0.5M;
+                Click(form, "buttonPhasePer");
+
+                Click(form, "buttonTri");
+
+                Assert.Equal(new[] { 2.0M, 0.25M, 0.25M, 0.0M },
+                    new[] { Field(form, "numDecay").Value, Field(form, "numPhasePer").Value, Field(form, "numCombFreq").Value, Field(form, "numCombPhase").Value });
+            }
+        }
     }
 }

@@ -6,6 +6,7 @@ using Zalvatia.Core.PluginLib.Commands;
 using Zalvatia.Core.MusicLib;
 using Zalvatia.Contracts.PluginTypes.Commands;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace Zalvatia.Contracts.Directives
 {
@@ -109,7 +110,7 @@ namespace Zalvatia.Contracts.Directives
             foreach (String part in parts)
             {
                 pair = part.Split(ListChars.EqualChars);
-                this.Add(new NoteControl() { Name = pair[0], Value = Double.Parse(pair[1]) }); 
+                this.Add(new NoteControl() { Name = pair[0], Value = Double.Parse(pair[1], CultureInfo.InvariantCulture) }); 
             }
         }
         public override String ToString()
@@ -118,7 +119,7 @@ namespace Zalvatia.Contracts.Directives
 
             foreach (NoteControl c in this)
             {
-                sb.AppendFormat("{0}{1}{2}{3}", c.Name, ListChars.EqualChar, c.Value, ListChars.SplitChar);
+                sb.AppendFormat(CultureInfo.InvariantCulture, "{0}{1}{2}{3}", c.Name, ListChars.EqualChar, c.Value, ListChars.SplitChar);
             }
             return sb.ToString();
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Zalvatia.Core.Common
 {
@@ -36,12 +37,17 @@ namespace Zalvatia.Core.Common
                     var converter = System.ComponentModel.TypeDescriptor.GetConverter(prop.PropertyType);
                     if (converter.CanConvertFrom(value.GetType()) == true)
                     {
-                        if (converter.CanConvertTo(prop.PropertyType) == true)
+                        object valueObj;
+                        try
                         {
-                            object valueObj = converter.ConvertFrom(value);
-                            prop.SetValue(obj, valueObj, null);
-                            return true;
+                            valueObj = converter.ConvertFrom(null, CultureInfo.InvariantCulture, value);
                         }
+                        catch (Exception)
+                        {
+                            return false;
+                        }
+                        prop.SetValue(obj, valueObj, null);
+                        return true;
                     }
                 }
             }

@@ -186,7 +186,7 @@ namespace Zalvatia.Native.PluginBase.Oscillators
             }
             _time += _dt;
 
-            return _lastVal;
+            return _amplitude * _lastVal;
         }
         #endregion
     }

@@ -51,7 +51,8 @@ namespace Zalvatia.Core.MusicLib
         public void Load(FileInfo musicFile)
         {
             _musicFile = musicFile;
-            _project = XamlServices.Load(musicFile.FullName) as MusicProject;
+            _project = XamlLoader.Load(musicFile.FullName, t => t.Namespace == typeof(MusicProject).Namespace
+                || typeof(IDirective).IsAssignableFrom(t) || typeof(IModifier).IsAssignableFrom(t)) as MusicProject;
             _tempo = _project.Tempo;
 
             // Each directive of a track passes through the track's modifiers in order
@@ -79,6 +80,8 @@ namespace Zalvatia.Core.MusicLib
         {
             double samples = 0.0;
 
+            // Each render starts at the project's tempo, not where the last one left it
+            _tempo = _project.Tempo;
             _synth.Open();
             for (int beat = startBeat; beat < endBeat && _host.ShouldContinue(); beat++)
             {

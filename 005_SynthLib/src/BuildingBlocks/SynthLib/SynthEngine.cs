@@ -47,7 +47,7 @@ namespace Zalvatia.Core.SynthLib
 
         public void Load(FileInfo projectFile)
         {
-            object o = XamlServices.Load(projectFile.FullName);
+            object o = XamlLoader.Load(projectFile.FullName, t => t.Namespace == typeof(SynthProject).Namespace);
             if (o is SynthProject)
                 Load(o as SynthProject);
         }
@@ -62,7 +62,7 @@ namespace Zalvatia.Core.SynthLib
             foreach (var item in _project.Plugins)
             {
                 Type t = Type.GetType(item.TypeName);
-                if (t != null)
+                if (t != null && typeof(IAudioPlugin).IsAssignableFrom(t))
                 {
                     // If we give Plugin a reference to us, then it can use us to send commands and messages
                     IAudioPlugin p = Activator.CreateInstance(t, this, _sampleRate) as IAudioPlugin;

@@ -4,6 +4,7 @@ using Zalvatia.Native.PluginBase;
 using Zalvatia.Native.PluginBase.Oscillators;
 using Zalvatia.Native.PluginBase.Waveforms;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Zalvatia.Native.Plugins.Instruments
 {
@@ -169,7 +170,7 @@ namespace Zalvatia.Native.Plugins.Instruments
                         double[] waveformSamples = null;
                         if (waveformType == "Basic")
                         {
-                            waveformSamples = Utilities.BuildFourierBasicWaveform(int.Parse(waveformArgVals[0]), double.Parse(waveformArgVals[1]), double.Parse(waveformArgVals[2]), double.Parse(waveformArgVals[3]), double.Parse(waveformArgVals[4]));
+                            waveformSamples = Utilities.BuildFourierBasicWaveform(int.Parse(waveformArgVals[0]), double.Parse(waveformArgVals[1], CultureInfo.InvariantCulture), double.Parse(waveformArgVals[2], CultureInfo.InvariantCulture), double.Parse(waveformArgVals[3], CultureInfo.InvariantCulture), double.Parse(waveformArgVals[4], CultureInfo.InvariantCulture));
                         }
                         else if (waveformType == "Noise")
                         {
@@ -183,8 +184,8 @@ namespace Zalvatia.Native.Plugins.Instruments
                         _oscillator = new NoiseOscillator(dt, null, Utilities.Random.NextDouble());
                     }
 
-                    _oscillator.ModulateFrequency(double.Parse(oscDetune));
-                    _oscillator.ModulateAmplitude(double.Parse(oscAmp));
+                    _oscillator.ModulateFrequency(double.Parse(oscDetune, CultureInfo.InvariantCulture));
+                    _oscillator.ModulateAmplitude(double.Parse(oscAmp, CultureInfo.InvariantCulture));
                 }
 
                 public void NoteOn(double freq)

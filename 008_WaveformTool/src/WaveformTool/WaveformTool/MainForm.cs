@@ -456,6 +456,13 @@ namespace Zalvatia.Native.WaveformTool {
             button.Text = (gangValue == 0) ? " " : "x " + gangValue.ToString();
         }
 
+        private void shiftValue(NumericUpDown num, decimal shift)
+        {
+            decimal value = num.Value + shift;
+            // Past the field's range, drop the whole turns that handleValuesChanged would wrap off
+            num.Value = (value > num.Maximum || value < num.Minimum) ? value % 1.0M : value;
+        }
+
         private void picWaveform_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
         {
             if (_waveData != null)
@@ -496,6 +503,8 @@ namespace Zalvatia.Native.WaveformTool {
 
         private void numDecay_ValueChanged(object sender, System.EventArgs e)
         {
+            if (_ignore) return;
+
             handleValuesChanged();
         }
 
@@ -505,8 +514,8 @@ namespace Zalvatia.Native.WaveformTool {
 
             _ignore = true;
             decimal dv = numPhasePer.Value - _phasePer;
-            this.numCombPhase.Value += _cpGang * dv;
-            this.numCombFreq.Value += _cfGang * dv;
+            shiftValue(this.numCombPhase, _cpGang * dv);
+            shiftValue(this.numCombFreq, _cfGang * dv);
             _ignore = false;
 
             handleValuesChanged();
@@ -518,8 +527,8 @@ namespace Zalvatia.Native.WaveformTool {
 
             _ignore = true;
             decimal dv = numCombFreq.Value - _combFreq;
-            this.numPhasePer.Value += _ppGang * dv;
-            this.numCombPhase.Value += _cpGang * dv;
+            shiftValue(this.numPhasePer, _ppGang * dv);
+            shiftValue(this.numCombPhase, _cpGang * dv);
             _ignore = false;
 
             handleValuesChanged();
@@ -531,8 +540,8 @@ namespace Zalvatia.Native.WaveformTool {
 
             _ignore = true;
             decimal dv = numCombPhase.Value - _combPhase;
-            this.numPhasePer.Value += _ppGang * dv;
-            this.numCombFreq.Value += _cfGang * dv;
+            shiftValue(this.numPhasePer, _ppGang * dv);
+            shiftValue(this.numCombFreq, _cfGang * dv);
             _ignore = false;
 
             handleValuesChanged();
