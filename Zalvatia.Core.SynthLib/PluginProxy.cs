@@ -76,21 +76,21 @@ namespace Zalvatia.Core.SynthLib
 
         public static void Connect(PluginProxy source, int sourceChannel, PluginProxy target, int targetChannel)
         {
-            AudioBuffer buffer = source.GetOutput(sourceChannel);
-            if (buffer == null)
+            AudioBuffer output = source.GetOutput(sourceChannel);
+            if (output == null)
             {
-                buffer = new AudioBuffer();
-                source.AssignOutput(sourceChannel, buffer);
+                output = new AudioBuffer();
+                source.AssignOutput(sourceChannel, output);
             }
-            AudioBuffer x = target.GetInput(targetChannel);
-            if (x == null)
+            AudioBuffer input = target.GetInput(targetChannel);
+            if (input == null)
             {
-                x = new AudioBuffer();
-                target.AssignInput(targetChannel, x);
+                input = new AudioBuffer();
+                target.AssignInput(targetChannel, input);
             }
-            if (buffer != null && x != null)
+            if (output != null && input != null)
             {
-                buffer.Connect(x);
+                output.Connect(input);
             }
         }
     }

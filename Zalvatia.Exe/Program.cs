@@ -31,20 +31,20 @@ namespace Zalvatia.Exe
                 {
                     if (arg.StartsWith("-"))
                     {
-                        var s = arg.Split('=');
-                        var s0 = s[0].ToLower();
-                        var s1 = s[1];
+                        var pair = arg.Split('=');
+                        var option = pair[0].ToLower();
+                        var value = pair[1];
 
-                        switch(s0)
+                        switch(option)
                         {
                             case "-rate":
-                                sampleRate = int.Parse(s1);
+                                sampleRate = int.Parse(value);
                                 break;
                             case "-start":
-                                startBeat = int.Parse(s1);
+                                startBeat = int.Parse(value);
                                 break;
                             case "-end":
-                                endBeat = int.Parse(s1);
+                                endBeat = int.Parse(value);
                                 break;
                         }
 

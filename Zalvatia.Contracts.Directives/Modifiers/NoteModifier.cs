@@ -32,23 +32,23 @@ namespace Zalvatia.Contracts.Modifiers
 
             if (input as Note != null)
             {
-                 Note inn = input as Note;
+                 Note inputNote = input as Note;
                  output = new Note()
                     {
-                        Voice = inn.Voice + VoiceShift,
-                        Sound = (inn.Sound.HasValue && SoundChange.HasValue) ? inn.Sound + SoundChange : inn.Sound,
-                        Pitch = (inn.Pitch.HasValue && PitchChange.HasValue) ? inn.Pitch + PitchChange : inn.Pitch,
-                        Velocity = (inn.Velocity.HasValue && VelocityChange.HasValue) ? inn.Velocity * VelocityChange : inn.Velocity,
-                        NoteOnTime = inn.NoteOnTime + NoteOnDelay,
-                        NoteOffTime = inn.NoteOffTime + NoteOffDelay
+                        Voice = inputNote.Voice + VoiceShift,
+                        Sound = (inputNote.Sound.HasValue && SoundChange.HasValue) ? inputNote.Sound + SoundChange : inputNote.Sound,
+                        Pitch = (inputNote.Pitch.HasValue && PitchChange.HasValue) ? inputNote.Pitch + PitchChange : inputNote.Pitch,
+                        Velocity = (inputNote.Velocity.HasValue && VelocityChange.HasValue) ? inputNote.Velocity * VelocityChange : inputNote.Velocity,
+                        NoteOnTime = inputNote.NoteOnTime + NoteOnDelay,
+                        NoteOffTime = inputNote.NoteOffTime + NoteOffDelay
                     };
                  
                  (output as Note).NoteOnControls = new NoteControlList();                 
-                 (output as Note).NoteOnControls.AddRange(inn.NoteOnControls);
+                 (output as Note).NoteOnControls.AddRange(inputNote.NoteOnControls);
                  (output as Note).NoteOnControls.AddRange(NoteOnControls);
 
                  (output as Note).NoteOnSettings = new NoteSettingList();
-                 (output as Note).NoteOnSettings.AddRange(inn.NoteOnSettings);
+                 (output as Note).NoteOnSettings.AddRange(inputNote.NoteOnSettings);
                  (output as Note).NoteOnSettings.AddRange(NoteOnSettings);
             }
             return output;
