@@ -23,7 +23,7 @@ namespace Zalvatia.Contracts.Directives
         public Double TempoStart { get; set; }
         public Double TempoEnd { get; set; }
 
-        void IDirective.Execute(Zalvatia.Core.Common.ICommandTarget target, Int32 tick)
+        void IDirective.Execute(ICommandTarget target, Int32 tick)
         {
             if (!_inited)
             {

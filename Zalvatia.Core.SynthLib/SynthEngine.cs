@@ -91,7 +91,7 @@ namespace Zalvatia.Core.SynthLib
                 {
                     if (sourcePlugin != null && targetPlugin != null)
                     {
-                        PluginProxy.Connect(sourcePlugin, (int)route.SourceChannel, targetPlugin, (int)route.TargetChannel);
+                        PluginProxy.Connect(sourcePlugin, route.SourceChannel, targetPlugin, route.TargetChannel);
                     }
                 }
             }

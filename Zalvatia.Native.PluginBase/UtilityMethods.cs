@@ -26,7 +26,7 @@ namespace Zalvatia.Native.PluginBase
                 var combVal = Math.Cos(TwoPi * (combFreq * i + combPhase));
                 for (var k = 0; k < size; k++)
                 {
-                    double angle = (double)k / (double)size;
+                    double angle = (double)k / size;
                     waveArr[k] += amp * combVal * Math.Cos(TwoPi * (j * angle + phase));
                 }
             }
@@ -49,7 +49,7 @@ namespace Zalvatia.Native.PluginBase
                 var amp = ampPer * random.NextDouble();
                 for (var k = 0; k < size; k++)
                 {
-                    double angle = (double)k / (double)size;
+                    double angle = (double)k / size;
                     waveArr[k] += amp * Math.Cos(TwoPi * (j * angle));
                 }
             }

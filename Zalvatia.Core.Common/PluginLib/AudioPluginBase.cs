@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Zalvatia.Core.Common;
 
 namespace Zalvatia.Core.PluginLib
 {
@@ -11,7 +12,7 @@ namespace Zalvatia.Core.PluginLib
             _sampleTime = 1.0 / sampleRate;
         }
 
-        public virtual void Configure(System.Collections.Generic.List<Zalvatia.Core.Common.IConfigItem> configuration)
+        public virtual void Configure(List<IConfigItem> configuration)
         {
         }
 

@@ -57,7 +57,7 @@ namespace Zalvatia.Native.Plugins.Instruments
 
         public override SplicerVoice CreateVoice()
         {
-            return new SplicerVoice(_sampleTime, 1.0 / AttackTime, 1.0 / ReleaseTime, Distortion, _buffers, this.LoopList.Length, (double)this.LoopSampleRate / (double)_sampleRate, this.NormalPitch,
+            return new SplicerVoice(_sampleTime, 1.0 / AttackTime, 1.0 / ReleaseTime, Distortion, _buffers, this.LoopList.Length, (double)this.LoopSampleRate / _sampleRate, this.NormalPitch,
                 this.DefaultPan);
         }
 
@@ -225,9 +225,8 @@ namespace Zalvatia.Native.Plugins.Instruments
         {
             var pos = start * _length + index;
             if (pos >= _length) { pos %= _length; }
-            double posInt0 = pos;
 
-            return GetValue(posInt0);
+            return GetValue(pos);
         }
     }
 }
